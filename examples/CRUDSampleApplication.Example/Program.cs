@@ -6,10 +6,7 @@ namespace CRUDSampleApplication.Example
     using System.ServiceModel.DomainServices.Client;
     using CRUDSampleApplication.Web;
 
-    /// <summary>
-    /// Does the Silverlight page's part, which cannot run here: loads the order details and prints them; given an
-    /// order id, a product id and a quantity, sets that row's Quantity and submits the change.
-    /// </summary>
+    // Does the page's part.
     public static class Program
     {
         public static void Main(string[] args)
@@ -19,8 +16,7 @@ namespace CRUDSampleApplication.Example
             Print(context);
             if (args.Length == 3)
             {
-                var order_Detail = context.Order_Details.Single(d => d.OrderID == int.Parse(args[0]) && d.ProductID == int.Parse(args[1]));
-                order_Detail.Quantity = short.Parse(args[2]);
+                context.Order_Details.Single(d => d.OrderID == int.Parse(args[0]) && d.ProductID == int.Parse(args[1])).Quantity = short.Parse(args[2]);
                 try
                 {
                     context.SubmitChanges();
@@ -35,10 +31,9 @@ namespace CRUDSampleApplication.Example
 
         private static void Print(NorthwindContext context)
         {
-            Console.WriteLine("OrderID ProductID UnitPrice Quantity Discount");
             foreach (var d in context.Order_Details)
             {
-                Console.WriteLine("{0,7} {1,9} {2,9:0.00} {3,8} {4,8}", d.OrderID, d.ProductID, d.UnitPrice, d.Quantity, d.Discount);
+                Console.WriteLine("OrderID {0} ProductID {1} UnitPrice {2:0.00} Quantity {3} Discount {4}", d.OrderID, d.ProductID, d.UnitPrice, d.Quantity, d.Discount);
             }
         }
     }

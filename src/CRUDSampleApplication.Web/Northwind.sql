@@ -1,13 +1,12 @@
--- The "Order Details" table of SQL Server's Northwind database, which cannot be had here, for PostgreSQL,
--- with a few of Northwind's rows. Running it again resets the table.
+-- Replaces SQL Server's Northwind database, not to be had here: its "Order Details" table and a few of its rows.
 DROP TABLE IF EXISTS "Order Details";
 
 CREATE TABLE "Order Details" (
     "OrderID" int NOT NULL,
     "ProductID" int NOT NULL,
-    "UnitPrice" numeric(19, 4) NOT NULL DEFAULT 0,
-    "Quantity" smallint NOT NULL DEFAULT 1,
-    "Discount" real NOT NULL DEFAULT 0,
+    "UnitPrice" numeric(19, 4) NOT NULL,
+    "Quantity" smallint NOT NULL,
+    "Discount" real NOT NULL,
     CONSTRAINT "PK_Order_Details" PRIMARY KEY ("OrderID", "ProductID"),
     CONSTRAINT "CK_Discount" CHECK ("Discount" >= 0 AND "Discount" <= 1),
     CONSTRAINT "CK_Quantity" CHECK ("Quantity" > 0),
@@ -21,5 +20,4 @@ INSERT INTO "Order Details" VALUES
     (10249, 14, 18.6, 9, 0),
     (10249, 51, 42.4, 40, 0),
     (10250, 41, 7.7, 10, 0),
-    (10250, 51, 42.4, 35, 0.15),
-    (10250, 65, 16.8, 15, 0.15);
+    (10250, 51, 42.4, 35, 0.15);

@@ -9,19 +9,15 @@ namespace CRUDSampleApplication.Web
     {
         public static void Main()
         {
-            var host = Start();
-            Console.WriteLine("NorthwindService is serving at " + host.Description.Endpoints[0].Address);
+            Console.WriteLine("NorthwindService is serving at " + Start().Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
-        /// <summary>
-        /// Hosts NorthwindService at the address that NorthwindContext() calls, relative to the setting BaseAddress.
-        /// </summary>
+        // Hosts NorthwindService where NorthwindContext() calls it.
         public static ServiceHost Start()
         {
             var host = new ServiceHost(typeof(NorthwindService));
-            host.AddServiceEndpoint(typeof(NorthwindService), new BasicHttpBinding(),
-                new Uri(new Uri(ConfigurationManager.AppSettings["BaseAddress"]), "CRUDSampleApplication-Web-NorthwindService.svc"));
+            host.AddServiceEndpoint(typeof(NorthwindService), new BasicHttpBinding(), new Uri(new Uri(ConfigurationManager.AppSettings["BaseAddress"]), "CRUDSampleApplication-Web-NorthwindService.svc"));
             host.Open();
             return host;
         }
